@@ -1,0 +1,28 @@
+using System;
+using Resto.Front.Api;
+using Serilog;
+using Serilog.Configuration;
+using Serilog.Core;
+using Serilog.Events;
+
+namespace Plugin.Extension;
+
+public static class IikoSinkExtensions
+{
+    public static LoggerConfiguration IikoSink(this LoggerSinkConfiguration sinkConfiguration, IFormatProvider formatProvider) =>
+        sinkConfiguration.Sink(new IikoSink(formatProvider));
+}
+
+public sealed class IikoSink(IFormatProvider formatProvider) : ILogEventSink
+{
+    public void Emit(LogEvent logEvent)
+    {
+        var message = logEvent.RenderMessage(formatProvider);
+        if (logEvent.Level >= LogEventLevel.Error)
+            PluginContext.Log.Error(message, logEvent.Exception);
+        else if (logEvent.Level == LogEventLevel.Warning)
+            PluginContext.Log.Warn(message);
+        else
+            PluginContext.Log.Info(message);
+    }
+}
