@@ -122,7 +122,7 @@ namespace Plugin
                 PluginContext.Log.Error(ex.Message, ex);
             }
             Log.CloseAndFlush();
-            PluginContext.Log.Info($"Plugin stopped.");
+            PluginContext.Log.Info("Plugin stopped.");
         }
     }
 }
